@@ -19,3 +19,12 @@ public class DesktopIconData
         this.windowType = windowType;
     }
 }
+
+/// <summary>
+/// Which window a desktop icon opens: a terminal, or a "Coming soon" placeholder.
+/// </summary>
+public enum DesktopWindowType
+{
+    Terminal,
+    Placeholder
+}

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
+// The form every command has: the session it runs in and its arguments, giving what the window shows.
+public delegate TerminalCommandResult TerminalCommandFunc(TerminalSession session, string[] args);
+
 // Every command is a pure function over the shared virtual filesystem and the
 // session's mutable state - no GameObjects, no Unity lifecycle. That keeps each
 // command independently testable and means a new command only ever has to
