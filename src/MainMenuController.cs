@@ -182,6 +182,6 @@ public class MainMenuController : MonoBehaviour
 
     private void TriggerSceneLoad(string sceneName)
     {
-        SceneManager.LoadScene(sceneName);
+        SceneLoader.Instance.LoadScene(sceneName);
     }
 }
