@@ -38,9 +38,9 @@ public class TerminalController : MonoBehaviour
             return;
 
         if (Input.GetKeyDown(KeyCode.UpArrow))
-            RecallHistory(-1);
-        else if (Input.GetKeyDown(KeyCode.DownArrow))
             RecallHistory(1);
+        else if (Input.GetKeyDown(KeyCode.DownArrow))
+            RecallHistory(-1);
     }
 
     private void RecallHistory(int direction)
