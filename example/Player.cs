@@ -28,7 +28,8 @@ public static class Player
         switch (verb)
         {
             case "type":
-                Frame(null, line.Substring(line.IndexOf("type", StringComparison.Ordinal) + 4).TrimStart(' ').Replace("\\b", "\b") + "\n");
+                int start = line.IndexOf("type", StringComparison.Ordinal) + 5;
+                Frame(null, (line.Length > start ? line.Substring(start) : "").Replace("\\b", "\b") + "\n");
                 return null;
             case "wait":
                 for (int i = 0; i < Number(rest) * 60 && !Host.QuitRequested; i++)
