@@ -58,7 +58,8 @@ public static class Program
     // Each shown text, field or image whose content changed, and the windows on the desktop.
     private static void PrintScreen()
     {
-        foreach (GameObject go in Player.Shown())
+        List<GameObject> screen = Player.Shown().ToList();
+        foreach (GameObject go in screen)
         {
             var rect = (RectTransform)go.transform;
             if (go.GetComponent<TMP_Text>() is TMP_Text text)
@@ -81,7 +82,7 @@ public static class Program
                 Print(image, go.name, (image.sprite?.name + Colour(image.color)).Trim());
             }
         }
-        GameObject layer = Player.Shown().FirstOrDefault(go => go.name == "WindowLayer");
+        GameObject layer = screen.FirstOrDefault(go => go.name == "WindowLayer");
         string now = layer == null ? null : string.Join(", ", Enumerable.Range(0, layer.transform.childCount)
             .Select(i => (RectTransform)layer.transform.GetChild(i))
             .Select(w => $"{w.GetComponentInChildren<TMP_Text>().text} at ({w.anchoredPosition.x:0}, {w.anchoredPosition.y:0})"));
@@ -92,7 +93,11 @@ public static class Program
         windows = now;
     }
 
-    private static string Colour(Color color) => ColorUtility.ToHtmlStringRGB(color) == "FFFFFF" ? "" : $" #{ColorUtility.ToHtmlStringRGB(color)}";
+    private static string Colour(Color color)
+    {
+        string hex = ColorUtility.ToHtmlStringRGB(color);
+        return hex == "FFFFFF" ? "" : $" #{hex}";
+    }
 
     // Where the content grew at its end, only the added part is printed, after +=.
     private static void Print(object what, string label, string content)
