@@ -213,17 +213,17 @@ public class MatrixRainEffect : MonoBehaviour
 
         for (int i = 0; i < col.length; i++)
         {
-            // First character is white because it is the bright leading edge.
-            if (i == 0)
+            // Columns fall downward, so the last (bottom) character is white: it is the bright leading edge.
+            if (i == col.length - 1)
             {
                 sb.Append("<color=#FFFFFF>");
             }
-            // The next three characters are bright green.
-            else if (i < 4)
+            // The three characters above it are bright green.
+            else if (i >= col.length - 4)
             {
                 sb.Append("<color=#55FF55>");
             }
-            // Lower characters use classic dark green.
+            // Higher characters use classic dark green.
             else
             {
                 sb.Append("<color=#00AA00>");

@@ -103,6 +103,8 @@ public class MainMenuTests : GameTest
         Assert.InRange(columns.Last().anchoredPosition.x, Scenes.Width - 37.4f, Scenes.Width);
         float[] before = columns.Select(c => c.anchoredPosition.y).ToArray();
         List<string> chars = Texts("RainColumn(Clone)");
+        // The bottom character leads the fall, so it is the white one.
+        Assert.All(chars, t => Assert.StartsWith("<color=#FFFFFF>", t.Split('\n').Last()));
         columns[0].anchoredPosition = new Vector2(0f, -5000f);
         Run("");
         float[] fallen = columns.Select((c, i) => before[i] - c.anchoredPosition.y).Skip(1).ToArray();
