@@ -46,6 +46,8 @@ public class DesktopContextMenu : MonoBehaviour
     {
         foreach (GameObject item in spawnedItems)
         {
+            // Destroy waits for the frame's end; hidden now, the old item drops out of the layout pass below.
+            item.SetActive(false);
             Destroy(item);
         }
         spawnedItems.Clear();
