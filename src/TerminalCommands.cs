@@ -251,8 +251,12 @@ public static class TerminalCommands
         if (node.IsDirectory && !recursive)
             return TerminalCommandResult.Text($"rm: cannot remove '{target}': Is a directory (use -r)");
 
-        // Detaching from the parent drops the whole subtree at once.
+        // Detaching from the parent drops the whole subtree at once. A working directory inside it
+        // moves up to the parent, which is still in the tree.
         node.Parent.Children.Remove(node.Name);
+        for (VfsNode p = s.Cwd; p != null; p = p.Parent)
+            if (p == node)
+                s.Cwd = node.Parent;
         return TerminalCommandResult.Text("");
     }
 
