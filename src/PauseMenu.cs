@@ -92,7 +92,7 @@ public class PauseMenu : MonoBehaviour
         }
 
         // arrow-key nav only works while the panel is open
-        if (!isPaused || !(options != null) || options.Length == 0)
+        if (!isPaused || options == null || options.Length == 0)
         {
             return;
         }
