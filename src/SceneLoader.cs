@@ -31,7 +31,7 @@ public class SceneLoader : MonoBehaviour
     private void Awake()
     {
         // one-instance
-        if ((Instance != null) && (Instance != this))
+        if (Instance != null && Instance != this)
         {
             Destroy(gameObject);
             return;
@@ -75,7 +75,7 @@ public class SceneLoader : MonoBehaviour
 
             OnProgressChanged?.Invoke(progress);
 
-            if ((currentOperation.progress >= 0.9f) && !waitingForActivation)
+            if (currentOperation.progress >= 0.9f && !waitingForActivation)
             {
                 waitingForActivation = true;
                 OnProgressChanged?.Invoke(1f);
